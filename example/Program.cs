@@ -185,8 +185,10 @@ namespace supaddsupplier_.Example
                 Step("BeginExecuteService", "ILBO0019", () =>
                 {
                     Show(callout.BeginExecuteService_Start(callback, state), "BeginExecuteService_Start", callback, state);
+                    HttpContext request = HttpContext.Current;
                     asyncResult = Task.Factory.StartNew(s =>
                     {
+                        HttpContext.Current = request;
                         string target;
                         bool done = ilbo.PerformTask(controlId, eventName, details, out target);
                         Show(done, "IILBO.PerformTask", controlId, eventName, details, target);
@@ -195,7 +197,7 @@ namespace supaddsupplier_.Example
                 }, ex => Show(callout.BeginExecuteService_ErrHdlr(callback, state, ref ex), "BeginExecuteService_ErrHdlr", callback, state, ex));
                 Step("EndExecuteService", "ILBO0019", () =>
                 {
-                    result = ((Task<bool>)asyncResult).Result;
+                    result = ((Task<bool>)asyncResult).GetAwaiter().GetResult();
                     Show(callout.EndExecuteService_End(ref asyncResult), "EndExecuteService_End", asyncResult);
                 }, ex => Show(callout.EndExecuteService_ErrHdlr(ref asyncResult, ref ex), "EndExecuteService_ErrHdlr", asyncResult, ex));
                 Show(callout.BeginPerformTask_After_ExecuteService(callback, state, ref items, ref context, ref sessionManager, ref message, ref launcher, ref broker, ref result),
